@@ -1,0 +1,4 @@
+// Stand-ins for two outside libraries the screen imports but does not use: empty namespaces.
+namespace DG.Tweening { }
+
+namespace SimpleFileBrowser { }
