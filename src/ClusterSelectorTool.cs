@@ -34,6 +34,12 @@ public class ClusterSelectorTool : MonoBehaviour
     }
   }
 
+  /// <summary>A unit's button in the cluster.</summary>
+  public void ClickedUnit(string uid)
+  {
+    Select(CoreDesktop.Self.gadgets.Find(g => g.uid == uid));
+  }
+
   internal void Deselect()
   {
     GetComponent<SelectedDeviceDesktop>().Hide();

@@ -729,7 +729,7 @@ public class SelectedDeviceDesktop : MonoBehaviour
 
 
 
-    battery_percent_label.text = d.ToString() + "%";
+    battery_percent_label.text = d.ToString("G7") + "%";
     red_label.SetActive(false);
     if (val > 50)
     {

@@ -77,7 +77,7 @@ namespace LifePad
     public void Load(string file)
     {
       units = JArray.Parse(File.ReadAllText(file));
-      foreach (JToken info in units.Select(u => u["info"]).Where(i => i != null && (long)i["TimeUTC"] < 0))
+      foreach (JToken info in units.Select(u => u["info"]).Where(i => i != null && (long?)i["TimeUTC"] < 0))
       {
         info["TimeUTC"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)info["TimeUTC"];
       }
