@@ -98,15 +98,50 @@ namespace LifePad
       return (Unit(a)[key] ?? new JObject()).ToObject<T>();
     }
 
-    public string GetSerial(SAddress a) { return (string)Unit(a)["uid"]; }
-    public string GetManufacturerID(SAddress a) { return (string)Unit(a)["manuf"]; }
-    public string GetBtName(SAddress a) { return (string)Unit(a)["btName"]; }
-    public string GetBtID(SAddress a) { return (string)Unit(a)["btId"]; }
-    public int GetFirmware(SAddress a) { return (int)Unit(a)["firmware"]; }
-    public short GetWarningReason(SAddress a) { return (short?)Unit(a)["warning"] ?? -1; }
-    public SDeviceStatus GetStatus(SAddress a) { return Read<SDeviceStatus>(a, "status"); }
-    public SSampleInfo GetSampleInfo(SAddress a) { return Read<SSampleInfo>(a, "info"); }
-    public Sample GetSample(SAddress a) { return Read<Sample>(a, "sample"); }
+    public string GetSerial(SAddress a)
+    {
+      return (string)Unit(a)["uid"];
+    }
+
+    public string GetManufacturerID(SAddress a)
+    {
+      return (string)Unit(a)["manuf"];
+    }
+
+    public string GetBtName(SAddress a)
+    {
+      return (string)Unit(a)["btName"];
+    }
+
+    public string GetBtID(SAddress a)
+    {
+      return (string)Unit(a)["btId"];
+    }
+
+    public int GetFirmware(SAddress a)
+    {
+      return (int)Unit(a)["firmware"];
+    }
+
+    public short GetWarningReason(SAddress a)
+    {
+      return (short?)Unit(a)["warning"] ?? -1;
+    }
+
+    public SDeviceStatus GetStatus(SAddress a)
+    {
+      return Read<SDeviceStatus>(a, "status");
+    }
+
+    public SSampleInfo GetSampleInfo(SAddress a)
+    {
+      return Read<SSampleInfo>(a, "info");
+    }
+
+    public Sample GetSample(SAddress a)
+    {
+      return Read<Sample>(a, "sample");
+    }
 
     public void Confirm(SAddress a, ConfirmType type, out short res)
     {
