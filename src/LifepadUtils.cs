@@ -7,6 +7,6 @@ public static class LifepadUtils
 
   public static LifePad.SampleParam AnalizTypeToSampleParam(AnalizType type)
   {
-    return (LifePad.SampleParam)(int)type;
+    return (LifePad.SampleParam)type;
   }
 }

@@ -254,7 +254,6 @@ public class SelectedDeviceDesktop : MonoBehaviour
     if (CoreDesktop.Self.isBluetooth  &&   debugVersionDeviceFirmware != null)
     {
       StringBuilder sb = new StringBuilder();
-      sb.ToString();
       sb.Append(Application.version + " ");
 
 
@@ -324,7 +323,7 @@ public class SelectedDeviceDesktop : MonoBehaviour
 
     // These visibility flags are sampled before this refresh changes anything. They are compared
     // further down to decide whether the small grid needs repositioning.
-    bool isAbortButtonActive = timer.activeInHierarchy;
+    bool isTimerActive = timer.activeInHierarchy;
 
 
 
@@ -404,7 +403,7 @@ public class SelectedDeviceDesktop : MonoBehaviour
     }
     // The grid is repositioned only when a warning row or the timer actually appeared or vanished.
     // The 0.1 s delay lets the toggled objects settle before their layout is measured.
-    if (no_cartridge.activeInHierarchy != isCartActive || timer.activeInHierarchy != isAbortButtonActive
+    if (no_cartridge.activeInHierarchy != isCartActive || timer.activeInHierarchy != isTimerActive
         || isFirmwareActive != currentFirmware || isTermoActive != currentTermo)
     {
       Invoke("MinigridReposition", 0.1f);
@@ -1182,18 +1181,18 @@ public class SelectedDeviceDesktop : MonoBehaviour
       }
       else
       {
-        base.GetComponent<MainMenuDesktop>().ClickedStartTest();
+        GetComponent<MainMenuDesktop>().ClickedStartTest();
       }
     }
     else
     {
-      base.GetComponent<MainMenuDesktop>().ClickedStartTest();
+      GetComponent<MainMenuDesktop>().ClickedStartTest();
     }
   }
 
   void InvokedNewTest()
   {
-    base.GetComponent<MainMenuDesktop>().ClickedStartTest();
+    GetComponent<MainMenuDesktop>().ClickedStartTest();
   }
 
 
@@ -1411,8 +1410,6 @@ public class SelectedDeviceDesktop : MonoBehaviour
 
     
 
-    int curTimeUnix = CoreDesktop.Self.GetCurrentUnixTime();
-
     // ampTime is in minutes and uPercentComplete is in tenths of a percent. For example, ampTime
     // 40 gives 2400 s; a progress value of 250 is 25 %, so 600 s count as done and floor(1800 /
     // 60) = 30 minutes are left.
@@ -1420,7 +1417,7 @@ public class SelectedDeviceDesktop : MonoBehaviour
 
     float totalTimeHookUp = Mathf.FloorToInt((float)totalTimeUnix / 100 * ((float)_el.deviceStatus.uPercentComplete / 10));
 
-    int minLeft = Mathf.FloorToInt(((int)totalTimeUnix - totalTimeHookUp) / 60);
+    int minLeft = Mathf.FloorToInt((totalTimeUnix - totalTimeHookUp) / 60);
     // The estimate never goes below one minute, so the label never reads zero while the test runs.
     if (minLeft < 1)
     {
@@ -1463,16 +1460,16 @@ public class SelectedDeviceDesktop : MonoBehaviour
       time.text = "";
     }
 
-    percent.text = (float)((float)_el.deviceStatus.uPercentComplete / 10) + "% " + Localization.Get("completed");
+    percent.text = (float)_el.deviceStatus.uPercentComplete / 10 + "% " + Localization.Get("completed");
     if(circlePercent != null) 
-    circlePercent.text = (float)((float)_el.deviceStatus.uPercentComplete / 10) + "% ";
+    circlePercent.text = (float)_el.deviceStatus.uPercentComplete / 10 + "% ";
 
 
     if (circleFiller != null)
     {
       // The circle target is a 0 to 1 fill, for example 250 / 1000 = 0.25. Update eases the
       // visible fill towards it.
-      targetCircle = (float)(((float)_el.deviceStatus.uPercentComplete / 1000));
+      targetCircle = (float)_el.deviceStatus.uPercentComplete / 1000;
     }
 
 
@@ -1539,8 +1536,6 @@ public class SelectedDeviceDesktop : MonoBehaviour
 
   public void ClearGraphs()
   {
-    float val = 0;
-
     redGraph.SetData(null, 0, 0, false, false);
     yellowGraph.SetData(null, 0, 0, false, false);
     blueGraph.SetData(null, 0, 0, false, false);
@@ -1551,10 +1546,10 @@ public class SelectedDeviceDesktop : MonoBehaviour
       treshholdGraph.gameObject.SetActive(false);
     }
 
-    redGraph.FinalizeData(val);
-    yellowGraph.FinalizeData(val);
-    blueGraph.FinalizeData(val);
-    greenGraph.FinalizeData(val);
+    redGraph.FinalizeData(0);
+    yellowGraph.FinalizeData(0);
+    blueGraph.FinalizeData(0);
+    greenGraph.FinalizeData(0);
   }
 
   /// <summary>
@@ -1595,7 +1590,6 @@ public class SelectedDeviceDesktop : MonoBehaviour
     if (myTest == null) return "";
     if (myTest.sample == null) return "";
     if (!myTest.sample.ThresholdTimes[v].HasValue) return "";
-    var tt = myTest.sample.ThresholdTimes[v].Value;
     if (myTest.sample.ThresholdTimes[v].Value.Minute == 0) return "";
     return  " - "+ myTest.sample.ThresholdTimes[v].Value.Minute.ToString() ;
   }

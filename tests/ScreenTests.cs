@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each job of the selected-device screen, run through the host example's scene.</summary>
+/// <summary>The selected-device screen, run through the host example's scene.</summary>
 public class ScreenTests
 {
   SelectedDeviceDesktop sdd;
